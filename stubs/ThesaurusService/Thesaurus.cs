@@ -51,7 +51,7 @@ namespace ThesaurusService
         /// <summary>The answer to one search: the synsets holding the term, and similar and substring terms when asked.</summary>
         public string Answer(NameValueCollection query)
         {
-            string q = (query["q"] ?? "").Trim().ToLowerInvariant();
+            string q = Plain(query["q"] ?? "");
             IEnumerable<string> words = synsets.SelectMany(synset => synset.Select(t => t.term)).Distinct();
             var answer = new Dictionary<string, object>
             {
