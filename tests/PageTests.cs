@@ -10,9 +10,7 @@ namespace Tests
         [Fact]
         public void HistoryListsSearchedTermsAndSearchesATappedOne()
         {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput Hund");
-            phone.Do("tap btnSubmit");
+            TextPhone phone = Searched("Hund");
             phone.Do("type txtSearchInput Regen");
             phone.Do("key txtSearchInput Enter");
             string history = phone.Do("menu " + AppResources.SearchTermHistory);
@@ -70,9 +68,7 @@ namespace Tests
         [Fact]
         public void BackReturnsWithResultsKeptAndLeavesOnlyWhenConfirmed()
         {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput Haus");
-            phone.Do("tap btnSubmit");
+            TextPhone phone = Searched("Haus");
             phone.Do("menu " + AppResources.Info);
 
             Assert.Contains("button [Bude [umgangssprachlich]]", phone.Do("back"));

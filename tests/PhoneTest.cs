@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows;
 using Microsoft.Phone;
+using Phone;
 using ThesaurusService;
 using Xunit;
 
@@ -30,6 +31,15 @@ namespace Tests
             PhoneDevice.Answer = MessageBoxResult.OK;
             CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
             Service.Answer = query => { Requests.Add(query.ToString()); return Data.Answer(query); };
+        }
+
+        /// <summary>Starts the app and searches the term as the user does.</summary>
+        protected static TextPhone Searched(string term)
+        {
+            var phone = new TextPhone();
+            phone.Do("type txtSearchInput " + term);
+            phone.Do("tap btnSubmit");
+            return phone;
         }
 
         static Server StartService()

@@ -52,9 +52,7 @@ namespace Tests
         [Fact]
         public void TappingAResultSearchesItsTerm()
         {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput Haus");
-            phone.Do("tap btnSubmit");
+            TextPhone phone = Searched("Haus");
             string screen = phone.Do("tap Bude");
 
             Assert.Contains("input txtSearchInput: \"Bude\"", screen);
@@ -67,19 +65,13 @@ namespace Tests
         [InlineData("jubeln", "(sich) freuen", "(sich) freuen")]
         public void TappedTermIsCutAtItsFirstBracketUnlessItStartsWithOne(string search, string tapped, string searched)
         {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput " + search);
-            phone.Do("tap btnSubmit");
-
-            Assert.Contains("input txtSearchInput: \"" + searched + "\"", phone.Do("tap " + tapped));
+            Assert.Contains("input txtSearchInput: \"" + searched + "\"", Searched(search).Do("tap " + tapped));
         }
 
         [Fact]
         public void DoubleTapResetsThePage()
         {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput Haus");
-            phone.Do("tap btnSubmit");
+            TextPhone phone = Searched("Haus");
             string screen = phone.Do("doubletap txtSearchInput");
 
             Assert.Contains("input txtSearchInput: \"\"\nbutton btnSubmit [image Assets/search.png] (disabled) (dimmed)\n" + AppResources.TextualHint + "\nmenu", screen);

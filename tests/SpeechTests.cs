@@ -10,18 +10,10 @@ namespace Tests
 {
     public class SpeechTests : PhoneTest
     {
-        static TextPhone SearchedHaus()
-        {
-            var phone = new TextPhone();
-            phone.Do("type txtSearchInput Haus");
-            phone.Do("tap btnSubmit");
-            return phone;
-        }
-
         [Fact]
         public void SpeakButtonSpeaksItsRow()
         {
-            SearchedHaus().Do("tap ttsButtonInRow_4");
+            Searched("Haus").Do("tap ttsButtonInRow_4");
 
             Assert.Equal("speaks: Bude\n[umgangssprachlich]", Assert.Single(Said));
         }
@@ -56,7 +48,7 @@ namespace Tests
         public void WithoutSpeechEnginesTheAppSaysSo()
         {
             CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
-            TextPhone phone = SearchedHaus();
+            TextPhone phone = Searched("Haus");
             PhoneDevice.SpeechEngines = false;
             phone.Do("tap ttsButtonInRow_0");
             phone.Do("tap btnStt");

@@ -115,9 +115,8 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public Uri Uri { get; }
         public NavigationMode NavigationMode { get; }
-        internal NavigationEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
+        internal NavigationEventArgs(NavigationMode mode) { NavigationMode = mode; }
     }
 
     public sealed class NavigationContext
@@ -171,7 +170,7 @@ namespace System.Windows.Navigation
             currentSource = source;
             frame.Content = page;
             page.NavigationService = this;
-            page.OnNavigatedTo(new NavigationEventArgs(source, mode));
+            page.OnNavigatedTo(new NavigationEventArgs(mode));
             page.RaiseLoaded();
         }
     }
