@@ -49,7 +49,7 @@ namespace Tests
         {
             CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
             TextPhone phone = Searched("Haus");
-            PhoneDevice.SpeechEngines = false;
+            phone.Do("speech off");
             phone.Do("tap ttsButtonInRow_0");
             phone.Do("tap btnStt");
 

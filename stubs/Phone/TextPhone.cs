@@ -61,6 +61,7 @@ namespace Phone
                     case "key": Find(words[1]).UserKeyDown((Key)Enum.Parse(typeof(Key), words[2])); break;
                     case "menu": Page.ApplicationBar.MenuItems.First(item => item.Text == rest).UserClick(); break;
                     case "say": PhoneDevice.Microphone = rest; break;
+                    case "speech": PhoneDevice.SpeechEngines = rest == "on"; break;
                     case "answer": PhoneDevice.Answer = (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), rest, true); break;
                     case "back": Closed = !Frame.UserBackKey(); break;
                     default: throw new InvalidOperationException("unknown action " + words[0]);
