@@ -21,7 +21,7 @@ namespace Tests
         {
             var phone = new TextPhone();
             bool? progressWhileLoading = null;
-            Func<System.Collections.Specialized.NameValueCollection, string> answer = Service.Answer;
+            var answer = Service.Answer;
             Service.Answer = query => { progressWhileLoading = SystemTray.GetProgressIndicator(phone.Page).IsVisible; return answer(query); };
 
             phone.Do("type txtSearchInput Haus");
@@ -94,7 +94,7 @@ namespace Tests
         {
             var phone = new TextPhone();
             phone.Do("type txtSearchInput Haus");
-            Func<System.Collections.Specialized.NameValueCollection, string> answer = Service.Answer;
+            var answer = Service.Answer;
 
             Service.Answer = query => throw new InvalidOperationException();
             phone.Do("tap btnSubmit");

@@ -183,14 +183,12 @@ namespace System.Windows.Media
 
     public class SolidColorBrush : Brush
     {
-        public Color Color { get; set; }
-        public SolidColorBrush(Color color) { Color = color; }
+        public SolidColorBrush(Color color) { }
     }
 
     public class FontFamily
     {
-        public string Source { get; }
-        public FontFamily(string familyName) { Source = familyName; }
+        public FontFamily(string familyName) { }
     }
 
     public class ImageSource { }

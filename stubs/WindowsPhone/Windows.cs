@@ -25,8 +25,7 @@ namespace System.Windows
 
     public struct CornerRadius
     {
-        public double Radius;
-        public CornerRadius(double uniformRadius) { Radius = uniformRadius; }
+        public CornerRadius(double uniformRadius) { }
     }
 
     public struct GridLength
