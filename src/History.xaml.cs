@@ -71,9 +71,9 @@ namespace OpenThesaurus
             //Change search term so that it doesn't contain metadata
             historySearchTerm = Search.removeMetaDataFromSearchTerm(historySearchTerm);
 
-            // The cleaned term goes into the query string as it is. Search reads it as if it had
+            // The cleaned term goes into the query string escaped. Search reads it as if it had
             // been dictated for the ShowSynonyms command.
-            NavigationService.Navigate(new Uri(string.Format("/Search.xaml?voiceCommandName=ShowSynonyms&dictatedSearchTerms={0}", historySearchTerm), UriKind.Relative));
+            NavigationService.Navigate(new Uri(string.Format("/Search.xaml?voiceCommandName=ShowSynonyms&dictatedSearchTerms={0}", Uri.EscapeDataString(historySearchTerm)), UriKind.Relative));
         }
     }
 }

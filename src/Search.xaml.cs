@@ -219,11 +219,11 @@ namespace OpenThesaurus
             // setting these up is reported as a network error, and no request is made.
             try
             {
-                // The term is trimmed and URI-escaped before it is appended to the base address,
-                // so spaces and umlauts reach the service encoded. An empty term still produces a
-                // request. The submit button guards against that, but voice input and term buttons
-                // do not.
-                string openThesaurusUrl = App.API_URL + Uri.EscapeUriString(searchTerm.Trim());
+                // The term is trimmed and escaped as query data before it is appended to the base
+                // address, so spaces, umlauts and reserved characters such as "&" and "#" reach the
+                // service encoded. An empty term still produces a request. The submit button guards
+                // against that, but voice input and term buttons do not.
+                string openThesaurusUrl = App.API_URL + Uri.EscapeDataString(searchTerm.Trim());
 
                 // combine text similarresults/substringresults results from isolated storage in Options
                 if (IsolatedStorageSettings.ApplicationSettings.Contains("similarresults") && IsolatedStorageSettings.ApplicationSettings["similarresults"] != null
@@ -613,7 +613,10 @@ namespace OpenThesaurus
                     MessageBox.Show(AppResources.MessageInternalError, AppResources.MessageBoxTitleInfo, MessageBoxButton.OK);
                 }
             }
-            catch (Exception) {}
+            catch (Exception)
+            {
+                MessageBox.Show(AppResources.MessageInternalError, AppResources.MessageBoxTitleInfo, MessageBoxButton.OK);
+            }
         }
 
         private void OnTermButtonClicked(object sender, RoutedEventArgs e)
