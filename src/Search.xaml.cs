@@ -226,14 +226,14 @@ namespace OpenThesaurus
                 string openThesaurusUrl = App.API_URL + Uri.EscapeDataString(searchTerm.Trim());
 
                 // combine text similarresults/substringresults results from isolated storage in Options
-                if (IsolatedStorageSettings.ApplicationSettings.Contains("similarresults") && IsolatedStorageSettings.ApplicationSettings["similarresults"] != null
-                        && IsolatedStorageSettings.ApplicationSettings["similarresults"].ToString().ToLower() == "true")
+                if (IsolatedStorageSettings.ApplicationSettings.Contains(Options.OPTION_SIMILAR_RESULTS) && IsolatedStorageSettings.ApplicationSettings[Options.OPTION_SIMILAR_RESULTS] != null
+                        && IsolatedStorageSettings.ApplicationSettings[Options.OPTION_SIMILAR_RESULTS].ToString().ToLower() == "true")
                 {
                     openThesaurusUrl += App.API_PARAMETER_SIMILARWORDS;
                 }
 
-                if (IsolatedStorageSettings.ApplicationSettings.Contains("substringresults") && IsolatedStorageSettings.ApplicationSettings["substringresults"] != null
-                        && IsolatedStorageSettings.ApplicationSettings["substringresults"].ToString().ToLower() == "true")
+                if (IsolatedStorageSettings.ApplicationSettings.Contains(Options.OPTION_SUBSTRING_RESULTS) && IsolatedStorageSettings.ApplicationSettings[Options.OPTION_SUBSTRING_RESULTS] != null
+                        && IsolatedStorageSettings.ApplicationSettings[Options.OPTION_SUBSTRING_RESULTS].ToString().ToLower() == "true")
                 {
                     openThesaurusUrl += App.API_PARAMETER_SUBSTRING;      
                 }
