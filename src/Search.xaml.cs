@@ -380,19 +380,19 @@ namespace OpenThesaurus
                                     levelInformationForUI = "\n[" + term.level + "]";
                                 }
 
-                                TextBlock countryLabel = new TextBlock();
-                                countryLabel.Text = term.term + levelInformationForUI;
-                                countryLabel.TextAlignment = TextAlignment.Center;
-                                countryLabel.TextWrapping = TextWrapping.Wrap;
-                                countryLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
-                                countryLabel.VerticalAlignment = VerticalAlignment.Stretch;
+                                TextBlock termLabel = new TextBlock();
+                                termLabel.Text = term.term + levelInformationForUI;
+                                termLabel.TextAlignment = TextAlignment.Center;
+                                termLabel.TextWrapping = TextWrapping.Wrap;
+                                termLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
+                                termLabel.VerticalAlignment = VerticalAlignment.Stretch;
 
                                 clickableSynonymButton = new Button();
                                 clickableSynonymButton.HorizontalAlignment = HorizontalAlignment.Stretch;
                                 clickableSynonymButton.VerticalAlignment = VerticalAlignment.Stretch;
                                 clickableSynonymButton.BorderThickness = new Thickness(0, 0, 0, 0);
                                 clickableSynonymButton.Click += OnTermButtonClicked;
-                                clickableSynonymButton.Content = countryLabel;
+                                clickableSynonymButton.Content = termLabel;
 
                                 clickableSynonymBorder.Child = clickableSynonymButton;
                         		RowDefinition row = new RowDefinition();
@@ -471,12 +471,12 @@ namespace OpenThesaurus
                             clickableSimilarBorder.BorderThickness = new Thickness(3, 3, 3, 3);
                             clickableSimilarBorder.Margin = new Thickness(0, 0, 0, 10);
 
-                            TextBlock countryLabel = new TextBlock();
-                            countryLabel.Text = similarTerm.term;
-                            countryLabel.TextAlignment = TextAlignment.Center;
-                            countryLabel.TextWrapping = TextWrapping.Wrap;
-                            countryLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
-                            countryLabel.VerticalAlignment = VerticalAlignment.Stretch;
+                            TextBlock termLabel = new TextBlock();
+                            termLabel.Text = similarTerm.term;
+                            termLabel.TextAlignment = TextAlignment.Center;
+                            termLabel.TextWrapping = TextWrapping.Wrap;
+                            termLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
+                            termLabel.VerticalAlignment = VerticalAlignment.Stretch;
 
                             clickableSimilarTermButton = new Button();
                             clickableSimilarTermButton.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -485,7 +485,7 @@ namespace OpenThesaurus
                             // Every clickable term shares OnTermButtonClicked, which searches the
                             // button's text again.
                             clickableSimilarTermButton.Click += OnTermButtonClicked;
-                            clickableSimilarTermButton.Content = countryLabel;
+                            clickableSimilarTermButton.Content = termLabel;
 
                             clickableSimilarBorder.Child = clickableSimilarTermButton;
                             RowDefinition row = new RowDefinition();
@@ -532,19 +532,19 @@ namespace OpenThesaurus
                             clickableSubstringBorder.BorderThickness = new Thickness(3, 3, 3, 3);
                             clickableSubstringBorder.Margin = new Thickness(0, 0, 0, 10);
 
-                            TextBlock countryLabel = new TextBlock();
-                            countryLabel.Text = substringTerm.term;
-                            countryLabel.TextAlignment = TextAlignment.Center;
-                            countryLabel.TextWrapping = TextWrapping.Wrap;
-                            countryLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
-                            countryLabel.VerticalAlignment = VerticalAlignment.Stretch;
+                            TextBlock termLabel = new TextBlock();
+                            termLabel.Text = substringTerm.term;
+                            termLabel.TextAlignment = TextAlignment.Center;
+                            termLabel.TextWrapping = TextWrapping.Wrap;
+                            termLabel.HorizontalAlignment = HorizontalAlignment.Stretch;
+                            termLabel.VerticalAlignment = VerticalAlignment.Stretch;
 
                             clickableSubstringTermButton = new Button();
                             clickableSubstringTermButton.HorizontalAlignment = HorizontalAlignment.Stretch;
                             clickableSubstringTermButton.VerticalAlignment = VerticalAlignment.Stretch;
                             clickableSubstringTermButton.BorderThickness = new Thickness(0, 0, 0, 0);
                             clickableSubstringTermButton.Click += OnTermButtonClicked;
-                            clickableSubstringTermButton.Content = countryLabel;
+                            clickableSubstringTermButton.Content = termLabel;
 
                             clickableSubstringBorder.Child = clickableSubstringTermButton;
                             RowDefinition row = new RowDefinition();
